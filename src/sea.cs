@@ -68,7 +68,7 @@ public class sea : MonoBehaviour
         rippleCS.SetTexture(0, "Result", rippleTex);
         rippleCS.SetTexture(0, "Read", rippleTexRead);
         rippleCS.SetInt("halfResolution", resolution / 2);
-        // gradientMult is never assigned here, so this always sends 0.
+        gradientMult = gradientTweak;
         rippleCS.SetFloat("gradientMult", gradientMult);
 
 

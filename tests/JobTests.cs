@@ -170,6 +170,7 @@ public class JobTests
     {
         var cs = water.rippleCS;
         Assert.True(cs.values["normalTex"] == water.rippleNormal && water.seaMat.values["dynamicWaveTex"] == water.rippleTex);
+        Assert.Equal(0.5f, cs.values["gradientMult"]);
         water.target.position = new Vector3(0.12f, 0, -0.12f);
         PlayerLoop.Run(1);
         Assert.Equal(new Vector3(0, 0, 0), water.transform.position);
