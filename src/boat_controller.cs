@@ -27,8 +27,8 @@ public class boat_controller : MonoBehaviour
         rb = GetComponent<Rigidbody>();
     }
 
-    // Update is called once per frame
-    void Update()
+    // FixedUpdate is called once per physics step
+    void FixedUpdate()
     {
         if(controllable) {
             float y = Input.GetAxis("Vertical");

@@ -9,5 +9,6 @@ public class finishTrigger : MonoBehaviour
         // Any collider entering the trigger opens the menu. Nothing checks what the collider
         // belongs to.
         UIManager.GetComponent<UI_Manager>().FadeInMenu();
+        UIManager.GetComponent<UI_Manager>().inMenu = true;
     }
 }

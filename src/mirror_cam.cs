@@ -37,11 +37,12 @@ public class mirror_cam : MonoBehaviour
     void SlowUpdate() {
         // Remakes the texture at screen size divided by res. For example, 1920x1080 with res 2
         // gives 960x540.
-        if (!rt || rt.width != mainCam.pixelWidth || rt.height != mainCam.pixelHeight) {
+        if (!rt || rt.width != mainCam.pixelWidth / res || rt.height != mainCam.pixelHeight / res) {
             
             ownCam.ResetAspect();
             if (rt) {
                 if (RenderTexture.active == rt) RenderTexture.active = null;
+                rt.Release();
                 rt = null;
             }
             rt = new RenderTexture(mainCam.pixelWidth / res, mainCam.pixelHeight / res, 16);
@@ -89,5 +90,6 @@ public class mirror_cam : MonoBehaviour
     void OnDestroy()
     {
         RenderPipelineManager.beginFrameRendering -= BFR_Update;
+        if (rt) rt.Release();
     }
 }

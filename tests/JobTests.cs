@@ -60,8 +60,9 @@ public class JobTests
     {
         var old = ui;
         Hold(1, 0, 100);
+        var reflection = mirrorCam.GetComponent<Camera>().targetTexture;
         old.Restart();
-        Assert.True(log.ToString().Contains("Restart") && !old && ui.inTitle);
+        Assert.True(log.ToString().Contains("Restart") && !old && ui.inTitle && reflection.released);
         Assert.Equal(new Vector3(0, 0, 0), boat.transform.position);
     }
 
@@ -148,6 +149,12 @@ public class JobTests
         Assert.True(Vector3.Dot(mirrorCam.transform.forward, new Vector3(f.x, -f.y, f.z)) > 0.9999f);
         Vector3 onPlane = new Vector3(p.x + 1, mirrorCam.heightOffset, p.z + 20);
         Assert.Equal(-1, own.projectionMatrix.MultiplyPoint(own.worldToCameraMatrix.MultiplyPoint(onPlane)).z, 3);
+        var first = own.targetTexture;
+        mirrorCam.res = 2;
+        PlayerLoop.Run(250);
+        var second = own.targetTexture;
+        PlayerLoop.Run(250);
+        Assert.True(first.released && second == own.targetTexture && second.width == 960);
     }
 
     [Fact]
