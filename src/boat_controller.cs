@@ -45,7 +45,7 @@ public class boat_controller : MonoBehaviour
             // follows throttle.
             leanVel.y += (x * leanStrength.y - lean.y) * leanSpring.y * Time.deltaTime;
             leanVel.x += (y * leanStrength.x - lean.x) * leanSpring.x * Time.deltaTime;
-            // Scales the lean velocity by leanFriction each frame, so components below 1 damp it
+            // Scales the lean velocity by leanFriction each step, so components below 1 damp it
             // and 1 or more never settle.
             leanVel = Vector2.Scale(leanVel, leanFriction);
 
