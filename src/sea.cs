@@ -87,15 +87,15 @@ public class sea : MonoBehaviour
         seaMat.SetTexture("dynamicWaveNormal", rippleNormal);
         // How many ripple tiles fit across the sea quad. The ratio of the two ints is computed in
         // float.
-        seaMat.SetFloat("dynamicWavePlaneSize", (float)seaQuadScale/ (float)rippleArea);
+        seaMat.SetFloat("dynamicWavePlaneSize", (float)seaQuadScale/ rippleArea);
 
         rippleCS.SetFloat("propagation", propagation);
         rippleCS.SetFloat("collisionForce", collisionForce);
         rippleCS.SetFloat("gravity", gravity);
         rippleCS.SetFloat("friction", friction);
-        rippleCS.SetFloat("invResolution", 1f/ (float)resolution);
+        rippleCS.SetFloat("invResolution", 1f/ resolution);
         rippleCS.SetInt("halfResolution", resolution / 2);
-        rippleCS.SetFloat("invHalfResolution", 2f / (float)resolution);
+        rippleCS.SetFloat("invHalfResolution", 2f / resolution);
 
         bumpToNormalCS.SetInt("scale", normalScale);
 
@@ -104,7 +104,7 @@ public class sea : MonoBehaviour
         
         // World size of one ripple texel. The sim moves in whole texels so the ripples do not
         // smear.
-        snapDist = (float)rippleArea / (float)resolution;
+        snapDist = (float)rippleArea / resolution;
 
     }
 
