@@ -25,7 +25,6 @@ public class sea : MonoBehaviour
     public RenderTexture rippleNormal;
     Vector2Int lastPos = new Vector2Int(0, 0);
     public float gradientTweak;
-    float gradientMult;
 
     public float heightVelMult = 0.1f;
     public int normalExp = 1;
@@ -68,8 +67,7 @@ public class sea : MonoBehaviour
         rippleCS.SetTexture(0, "Result", rippleTex);
         rippleCS.SetTexture(0, "Read", rippleTexRead);
         rippleCS.SetInt("halfResolution", resolution / 2);
-        gradientMult = gradientTweak;
-        rippleCS.SetFloat("gradientMult", gradientMult);
+        rippleCS.SetFloat("gradientMult", gradientTweak);
 
 
         rippleNormal = new RenderTexture(resolution, resolution, 24);
