@@ -7,11 +7,11 @@ using static SampleScene;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test plays a fresh "SampleScene" as the example builds it.
-public class JobTests
+public class SceneTests
 {
     readonly StringWriter log = new StringWriter();
 
-    public JobTests()
+    public SceneTests()
     {
         Console.SetOut(log);
         Input.axes.Clear();
